@@ -1,5 +1,5 @@
 using Bunifu.Framework.Lib;
-using Bunifu.Json.Linq;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Globalization;
 using System.IO;
