@@ -103,24 +103,22 @@ namespace Bunifu.Framework
         }
 
         /// <summary>
-        /// The URL is built from _license before the thread calls Init. The first check therefore
-        /// uses whatever key was set earlier.
+        /// The URL is built after the thread calls Init, so the check uses the given license's key.
         /// </summary>
         public static void Check(LicenseObject License, System.Windows.Forms.Timer service)
         {
             Globals.API_KEY = "YOUR_API_KEY";
-            string API_URL = "https://api.licensing.example/" + Globals.API_KEY + "/" + _license;
             new Thread(() =>
             {
                 JObject json = new JObject();
                 json.Add("device_uid", License.uid);
                 Init(License.license_key);
-                // This POST and the parse sit outside the try block. An exception here ends the
-                // background thread, and only that thread.
-                JObject resp = JObject.Parse(RestAPI.POST(API_URL + "/check/", json.ToString()));
+                string API_URL = "https://api.licensing.example/" + Globals.API_KEY + "/" + _license;
 
                 try
                 {
+                    // A failed POST or parse is swallowed below, and leaves the license in place.
+                    JObject resp = JObject.Parse(RestAPI.POST(API_URL + "/check/", json.ToString()));
                     // Only code 401 revokes the license. Any other response leaves the license in
                     // place.
                     if (resp["code"].ToString() == "401")

@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.Text;
 
@@ -6,10 +7,14 @@ namespace Bunifu.Framework.Lib
     internal static class RestAPI
     {
         /// <summary>
-        /// Posts the JSON text and returns the response body.
+        /// Posts the JSON text and returns the response body. When the LICENSE_SERVER environment
+        /// variable is set, the request goes to that origin with the path of the given URL.
         /// </summary>
         internal static string POST(string url, string json)
         {
+            string server = Environment.GetEnvironmentVariable("LICENSE_SERVER");
+            if (!string.IsNullOrEmpty(server))
+                url = new Uri(new Uri(server), new Uri(url).PathAndQuery).ToString();
             using (WebClient client = new WebClient())
             {
                 client.Encoding = Encoding.UTF8;
