@@ -1,5 +1,4 @@
 using Bunifu.Core;
-using Bunifu.Framework;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

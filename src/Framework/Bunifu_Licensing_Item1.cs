@@ -4,9 +4,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
-using System.Management;
-using System.Net.NetworkInformation;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace Bunifu.Framework

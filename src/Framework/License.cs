@@ -1,12 +1,8 @@
 using Bunifu.Framework.Lib;
 using Newtonsoft.Json.Linq;
 using System;
-using System.Globalization;
 using System.IO;
-using System.Management;
-using System.Net.NetworkInformation;
 using System.Threading;
-using System.Windows.Forms;
 
 namespace Bunifu.Framework
 {

@@ -1,4 +1,3 @@
-using Bunifu.Framework.Lib;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Drawing;
